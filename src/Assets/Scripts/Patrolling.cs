@@ -327,7 +327,7 @@ public class Patrolling : MonoBehaviour
         forearm.GetComponent<Rigidbody>().mass = 0.1f;
         rotatespeed = 2;
         anim.speed = 1;
-        anim.enabled = true;
+        anim.enabled = isfullragdoll == false;
         yield return new WaitForSeconds(1);
     }
     public void Hit()
