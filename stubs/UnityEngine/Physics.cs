@@ -1,6 +1,5 @@
 // A plain stand-in for the Unity engine, written for this project: bodies and joints are data, spheres the one collider shape.
 using System;
-using System.Linq;
 
 namespace UnityEngine
 {
