@@ -315,5 +315,9 @@ public class JobTests
             red.SelectTarget();
             Assert.NotSame(red.transform, red.target);
         }
+        var characters = Scene.Build();
+        foreach (var other in characters.Skip(1)) UnityEngine.Object.Destroy(other.transform.root.gameObject);
+        Host.Frame(dt);
+        Assert.Same(characters[0].transform, characters[0].target);
     }
 }

@@ -71,7 +71,7 @@ public class Patrolling : MonoBehaviour
     {
         Patrolling[] targets = (Patrolling[])FindObjectsOfType(typeof(Patrolling));
         target = targets[Random.Range(0, targets.Length)].gameObject.transform;
-        if (target == gameObject.transform)
+        if (target == gameObject.transform && targets.Length > 1)
         {
             SelectTarget();
         }
