@@ -58,6 +58,7 @@ public static class Scene
         var hand = Part("Hand" + side, forearm.transform, new Vector3(0, -1, 0));
         hand.tag = "hand";
         hand.AddComponent<Rigidbody>();
+        hand.AddComponent<CharacterJoint>().connectedBody = forearm.GetComponent<Rigidbody>();
         hand.AddComponent<SphereCollider>();
         var indicator = hand.AddComponent<HandIndicator>();
         indicator.left = x < 0;
