@@ -259,8 +259,7 @@ public class Patrolling : MonoBehaviour
     }
     public void Punch()
     {
-        Patrolling target2 = target.GetComponent<Patrolling>();
-        target2.anim.enabled = false;
+        target.GetComponent<Patrolling>().anim.enabled = false;
         GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ;
         target.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ;
         Vector3 targetDir;
