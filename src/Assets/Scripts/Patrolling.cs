@@ -432,7 +432,7 @@ public class Patrolling : MonoBehaviour
         print("Ran");
         isfullragdoll = true;
 
-        List<GameObject> jointss = new List<GameObject>();
+        List<GameObject> jointobjects = new List<GameObject>();
         foreach (JointFollowAnimRot joint in GetComponentsInChildren<JointFollowAnimRot>())
         {
             joint.enabled = false;
@@ -444,21 +444,21 @@ public class Patrolling : MonoBehaviour
         for (int i = 0; i < joints.Length - 1; i++)
         {
 
-            jointss.Add(joints[i].gameObject);
+            jointobjects.Add(joints[i].gameObject);
             Destroy(joints[i]);
         }
-        for(int i = 0; i < jointss.Count; i++)
+        for(int i = 0; i < jointobjects.Count; i++)
         {
 
-            var joint = jointss[i].AddComponent(typeof(CharacterJoint)) as CharacterJoint;
+            var joint = jointobjects[i].AddComponent(typeof(CharacterJoint)) as CharacterJoint;
 
-            if (jointss[i].transform.parent.GetComponent<Rigidbody>())
+            if (jointobjects[i].transform.parent.GetComponent<Rigidbody>())
             {
-                joint.connectedBody = jointss[i].transform.parent.GetComponent<Rigidbody>();
+                joint.connectedBody = jointobjects[i].transform.parent.GetComponent<Rigidbody>();
             }
             else
             {
-                joint.connectedBody = jointss[i].transform.parent.transform.parent.transform.parent.GetComponent<Rigidbody>();
+                joint.connectedBody = jointobjects[i].transform.parent.transform.parent.transform.parent.GetComponent<Rigidbody>();
             }
         }
         Rigidbody[] bodies = GetComponentsInChildren<Rigidbody>();
