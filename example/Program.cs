@@ -1,4 +1,4 @@
-// The start: plays the scene at 0.02 s a frame. Each line typed presses its keys for one frame (the word grab
+// Plays the scene at 0.02 s a frame. Each line typed presses its keys for one frame (the word grab
 // ticks Want To Grab on every character still standing), then plays two seconds and prints what the characters do.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// One test a job of ../shared/jobs.md, then the branches they rest on; each plays the example's scene.
+// One test for each thing the game does, then the branches they rest on; each plays the example's scene.
 using System;
 using System.IO;
 using System.Linq;
@@ -8,12 +8,12 @@ using Xunit;
 // The stand-in's scene is one, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class GameTests
 {
     const float dt = 0.02f;
     readonly Patrolling red, green, blue;
 
-    public JobTests()
+    public GameTests()
     {
         var characters = Scene.Build();
         (red, green, blue) = (characters[0], characters[1], characters[2]);
